@@ -26,7 +26,8 @@ public class Player : Entity
     {
         free,
         worldMenus,
-        inCar
+        inCar,
+        pause
     }
 
     void Awake()

@@ -1,4 +1,3 @@
-using ExtensionMethods;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
