@@ -40,11 +40,11 @@ public class MapControl : MonoBehaviour
 	void Update()
 	{
 		CalculateMap();
-		// Win fires when within 50 units of Earth's surface, and keeps firing each frame while
-		// this holds.
+		// Win fires once when within 50 units of Earth's surface; the map then stops.
 		if (DistanceToGoal < (_earthRadius + 50f))
 		{
 			UIManager.Instance.Win();
+			enabled = false;
 		}
 	}
 

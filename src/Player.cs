@@ -63,7 +63,7 @@ public class Player : Entity
             //Interaction check OUTSIDE of object grab conditions
             if(Input.GetKeyDown(KeyCode.E))
             {
-                actions.Interact(true);
+                actions.Interact();
             }
 
             //Mouse is down: Check if interaction exists OUTSIDE of object grab conditions

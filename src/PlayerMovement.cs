@@ -405,7 +405,7 @@ public class PlayerMovement : MonoBehaviour
 		}
 		_movState = movementState.switching;
 		crouching = !crouching;
-		heightTarget = (crouching ? 0.8f : eyeHeight);
+		heightTarget = (crouching ? 0.8f : 1.8f);
 		StartCoroutine(CrouchCo());
 	}
 

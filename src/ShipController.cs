@@ -66,7 +66,7 @@ public class ShipController : MonoBehaviour
 			if (MoveBackward)
 			{
 				// Backward flips particle speed negative; forward restores it to positive.
-				main.startSpeed = main.startSpeed.constantMax* -1f;
+				main.startSpeed = -Mathf.Abs(main.startSpeed.constantMax);
 			}
 			if (MoveForward)
 			{
