@@ -37,6 +37,7 @@ public class GameTests
     static PlayerMovement Move => PlayerMovement.Instance;
     static ShipController Ship => ShipController.Instance;
     static UIManager UI => UIManager.Instance;
+    static SpawnAsteroids Field => UnityEngine.Object.FindObjectsOfType<SpawnAsteroids>()[0];
     static Transform Earth => UnityEngine.Object.FindObjectsOfType<MapControl>()[0].Earth;
 
     [Fact]
@@ -165,6 +166,8 @@ public class GameTests
     [Fact]
     public void FlyTurnAndRollTheWorldAroundTheShip()
     {
+        // No asteroid to knock the world while it turns.
+        Field.asteroidCount = 0;
         Begin();
         Play("UpArrow LeftArrow Less", "50");
         Assert.True(Earth.position.z < 1960);
@@ -272,10 +275,10 @@ public class GameTests
     public void AsteroidFieldLeavesThePathToEarthClear()
     {
         // A dense field, so that some asteroids stand on the path.
-        UnityEngine.Object.FindObjectsOfType<SpawnAsteroids>()[0].asteroidCount = 1000;
+        Field.asteroidCount = 3000;
         Play("");
         int asteroids = Ship.WorldBody.transform.Cast<Transform>().Count(t => t.gameObject.layer == ShipScene.AsteroidLayer);
-        Assert.InRange(asteroids, 1, 999);
+        Assert.InRange(asteroids, 1, 2999);
         Assert.Empty(Physics.RaycastAll(Vector3.zero, Vector3.forward, 4500, 1 << ShipScene.AsteroidLayer));
     }
 
@@ -283,7 +286,7 @@ public class GameTests
     public void ACollisionKnocksTheWorld()
     {
         Begin();
-        var prefab = UnityEngine.Object.FindObjectsOfType<SpawnAsteroids>()[0].prefabs[0];
+        var prefab = Field.prefabs[0];
         UnityEngine.Object.Instantiate(prefab, new Vector3(0, 2, 25), Quaternion.identity, Ship.WorldBody.transform);
         Play("UpArrow", "20");
         Assert.NotEqual(0f, Ship.WorldBody.rotation.eulerAngles.z);
