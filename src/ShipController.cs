@@ -65,7 +65,7 @@ public class ShipController : MonoBehaviour
 			}
 			if (MoveBackward)
 			{
-				// Backward flips particle speed negative; forward restores it to positive.
+				// Backward makes particle speed negative; forward makes it positive.
 				main.startSpeed = -Mathf.Abs(main.startSpeed.constantMax);
 			}
 			if (MoveForward)
