@@ -160,7 +160,6 @@ public static class ShipScene
         var crate = Make("Crate", cabin, Ring(11), PickableLayer);
         Box(crate, new Vector3(0.5f, 0.5f, 0.5f));
         Body(crate, 4, false);
-        crate.AddComponent<Entity>();
         Food("Apple", cabin, Ring(12), crumbs);
     }
 

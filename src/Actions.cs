@@ -69,8 +69,9 @@ public class Actions : MonoBehaviour
 
     public void ActivateHeld() {
         // Core is passed as the bool argument through the implicit Unity object-to-bool
-        // conversion, so it is true whenever core exists.
-        if(currentMove.GetComponent<Entity>().Activate(core)) {
+        // conversion, so it is true whenever core exists. A held body with no Entity does nothing.
+        Entity entity = currentMove.GetComponent<Entity>();
+        if(entity != null && entity.Activate(core)) {
             // A true result means the held entity took the activation, so it stops being held
             // without a throw.
             currentMove = null;//we're forcing a new drop here, which is cool
@@ -172,6 +173,10 @@ public class Actions : MonoBehaviour
     {
         if(currentMove == null)
         {
+            // A charge whose object was used up meanwhile ends here, not on the next object.
+            ThrowTimer = 0;
+            Throwing = false;
+            currentThrowPower = 0;
             return;
         }
 

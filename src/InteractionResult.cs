@@ -138,11 +138,11 @@ public class InteractionResult : MonoBehaviour
             if(componentExists != null)
             {
                 // Only a public instance method is found; CreateDelegate to Action also requires
-                // no parameters and a void return.
+                // no parameters and a void return, and gives null for any other.
                 var methodInfo = componentExists.GetType().GetMethod(InvokeMethodName, BindingFlags.Instance | BindingFlags.Public);
                 if (methodInfo != null)
                 {
-                    InvokeAction = (Action)Delegate.CreateDelegate(typeof(Action), componentExists, methodInfo);
+                    InvokeAction = (Action)Delegate.CreateDelegate(typeof(Action), componentExists, methodInfo, false);
                     if (InvokeAction == null)
                     {
                         Debug.LogFormat("Could not convert the method '{0}' in the class '{1} into an Action", InvokeMethodName, InvokeTypeName);

@@ -192,8 +192,11 @@ public class ShipController : MonoBehaviour
 		MoveForward = !MoveForward;
 		if (MoveForward)
 		{
-			// Forward and backward cancel each other, and the same handles are reused for both.
+			// Forward and backward cancel each other, and the same handles are reused for both, so
+			// what they still play stops first.
 			MoveBackward = false;
+			ZHandleMethods.Stop(EngineMoveLeftSound_H);
+			ZHandleMethods.Stop(EngineMoveRightSound_H);
 			EngineMoveRightSound_H = ZObjectMethods.Play(EngineForwardSound, RightEngine);
 			EngineMoveLeftSound_H = ZObjectMethods.Play(EngineForwardSound,LeftEngine);
 		}
@@ -210,6 +213,8 @@ public class ShipController : MonoBehaviour
 		if (MoveBackward)
 		{
 			MoveForward = false;
+			ZHandleMethods.Stop(EngineMoveRightSound_H);
+			ZHandleMethods.Stop(EngineMoveLeftSound_H);
 			EngineMoveRightSound_H =ZObjectMethods.Play(EngineForwardSound,RightEngine);
 			EngineMoveLeftSound_H =ZObjectMethods.Play(EngineForwardSound, LeftEngine);
 		}

@@ -6,6 +6,6 @@ public class Spinner : MonoBehaviour
 	void Update()
 	{
 		// Spins around its own up axis at Speed degrees per second.
-		this.transform.Rotate(this.transform.up, Speed * Time.deltaTime);
+		this.transform.Rotate(Vector3.up, Speed * Time.deltaTime);
 	}
 }

@@ -98,6 +98,10 @@ public class GameTests
         Play("E");
         var crate = Actions.Instance.currentMove;
         Assert.Equal("Crate", crate.name);
+        // Using a held body that is no Entity does nothing.
+        Play("E");
+        Assert.Same(crate, Actions.Instance.currentMove);
+        Assert.DoesNotContain("Exception", log.ToString());
         var before = crate.rotation;
         Play("10 Mouse1 MouseX=1");
         Assert.NotEqual(before, crate.rotation);
@@ -120,6 +124,12 @@ public class GameTests
         Assert.True(Ship.MoveForward && lever.On && !lever.InUse);
         Assert.Equal(40f, lever.AnimateTarget.transform.localEulerAngles.x, 2);
         Assert.Contains("Sound Engine Forward", log.ToString());
+        // The backward lever stops the forward engines, and the forward lever the backward ones.
+        Turn(1);
+        Play("Mouse0", "20");
+        Assert.Equal(2, EngineStops());
+        Play("4 MouseX=-1", "Mouse0", "20");
+        Assert.Equal(4, EngineStops());
 
         Turn(2);
         var button = Find<InteractableButton>("Turn Left Button");
@@ -141,6 +151,8 @@ public class GameTests
         Play("80");
         Assert.Contains("Sound Vent Hiss stopped", log.ToString());
         Assert.Equal(90f, vent.localEulerAngles.z, 2);
+
+        int EngineStops() => log.ToString().Split('\n').Count(l => l.StartsWith("Sound Engine Forward stopped"));
     }
 
     [Fact]
