@@ -73,7 +73,7 @@ public class PlayerMovement : MonoBehaviour
 	[Header("Jump Info")]
 	public AnimationCurve jumpCurve;
 
-	private Vector3 surfaceNormal = new Vector3(0f, 1f, 0f);
+	private Vector3 surfaceNormal = Vector3.up;
 
 	[Header("Sound Effects")]
 	public ZObject FootstepSFX;
@@ -205,25 +205,25 @@ public class PlayerMovement : MonoBehaviour
 				staminaRechargeDelay += Time.deltaTime;
 			}
 		}
-		float value = move.velocity.y / MaxVelocity;
+		float terminalFraction = move.velocity.y / MaxVelocity;
 		// Squared fraction of terminal speed, sign lost: y of -12.5 with MaxVelocity 25 gives
 		// 0.25.
-		PercentOfTerminal = Mathf.Pow(Mathf.Clamp(value, -1f, 1f), 2f);
+		PercentOfTerminal = Mathf.Pow(Mathf.Clamp(terminalFraction, -1f, 1f), 2f);
 	}
 
 	private void StaminaShift(int direction)
 	{
-		float num = 0f;
+		float rate = 0f;
 		if (direction == -1)
 		{
-			num = StaminaDrain;
+			rate = StaminaDrain;
 		}
 		else
 		{
-			num = StaminaRegen;
+			rate = StaminaRegen;
 		}
 		// direction is only -1 or 1; the clamp keeps stamina within 0 to maxStamina.
-		stamina += Time.deltaTime * num * (float)direction;
+		stamina += Time.deltaTime * rate * direction;
 		stamina = Mathf.Clamp(stamina, 0f, maxStamina);
 	}
 
@@ -241,13 +241,13 @@ public class PlayerMovement : MonoBehaviour
 		}
 		Vector3 normalized = dir.normalized;
 		// Clamping caps sideways input at 0.9 and backward at 0.7 of forward speed.
-		Vector3 vector = this.transform.TransformDirection(new Vector3(Mathf.Clamp(normalized.x, -0.9f, 0.9f), 0f, Mathf.Clamp(normalized.z, -0.7f, 1f)));
-		Vector3 vector2 = Vector3.zero;
+		Vector3 worldDir = this.transform.TransformDirection(new Vector3(Mathf.Clamp(normalized.x, -0.9f, 0.9f), 0f, Mathf.Clamp(normalized.z, -0.7f, 1f)));
+		Vector3 jumpMove = Vector3.zero;
 		if (grounded)
 		{
 			// newMove is only rebuilt on the ground, so in the air the last ground velocity
 			// carries on plus gravity.
-			newMove = Vector3.ProjectOnPlane(new Vector3(vector.x, 0f, vector.z), surfaceNormal) * moveSpeed;
+			newMove = Vector3.ProjectOnPlane(new Vector3(worldDir.x, 0f, worldDir.z), surfaceNormal) * moveSpeed;
 			// A small downward push along the slope keeps the body pressed to the surface.
 			FinalGravity = Vector3.ProjectOnPlane(new Vector3(0f, -0.05f, 0f), surfaceNormal);
 		}
@@ -257,10 +257,10 @@ public class PlayerMovement : MonoBehaviour
 		}
 		if (_movState == movementState.jump)
 		{
-			vector2.y = jumpCurve.Evaluate(jumpCurrent) * jumpVelocity * Time.deltaTime;
+			jumpMove.y = jumpCurve.Evaluate(jumpCurrent) * jumpVelocity * Time.deltaTime;
 		}
 		// Clamp keeps the total step within MaxVelocity.
-		newMove = Vector3.ClampMagnitude(newMove + FinalGravity + vector2, MaxVelocity);
+		newMove = Vector3.ClampMagnitude(newMove + FinalGravity + jumpMove, MaxVelocity);
 		Footsteps();
 	}
 
@@ -350,7 +350,7 @@ public class PlayerMovement : MonoBehaviour
 		else
 		{
 			// Outside the free state the body is held still so menus and pause stop movement.
-			move.velocity = new Vector3(0f, 0f, 0f);
+			move.velocity = Vector3.zero;
 		}
 		velocityMag = move.velocity.magnitude;
 	}
@@ -441,26 +441,25 @@ public class PlayerMovement : MonoBehaviour
 			float dist = crouching ? (groundDist / 2f) : groundDist;
 			// Ray origins lift by 1 or 0.5 so the cast starts inside the capsule and the ray
 			// length measures to the feet.
-			Vector3 vector = Vector3.up * (crouching ? 0.5f : 1f);
-			int num = 0;
-			Vector3 zero = new Vector3(0f, 0f, 0f);
-			Transform[] array = surfaceRays;
-			foreach (Transform transform in array)
+			Vector3 rayLift = Vector3.up * (crouching ? 0.5f : 1f);
+			int hits = 0;
+			Vector3 normalSum = Vector3.zero;
+			foreach (Transform surfaceRay in surfaceRays)
 			{
-				if (Normal(transform.position + vector, dist))
+				if (Normal(surfaceRay.position + rayLift, dist))
 				{
-					num++;
-					zero += _groundHit.normal;
+					hits++;
+					normalSum += _groundHit.normal;
 				}
 			}
-			if (num != 0)
+			if (hits != 0)
 			{
 				// Averaged normal of the rays that hit; with no hit the surface counts as flat.
-				surfaceNormal = zero / num;
+				surfaceNormal = normalSum / hits;
 			}
 			else
 			{
-				surfaceNormal = new Vector3(0f, 1f, 0f);
+				surfaceNormal = Vector3.up;
 			}
 		}
 	}
@@ -480,17 +479,17 @@ public class PlayerMovement : MonoBehaviour
 	{
 		headRay.origin = new Vector3(FollowObj.position.x, cam.position.y, FollowObj.position.z);
 		headRay.direction = FollowObj.TransformDirection(Vector3.right);
-		bool flag = Physics.Raycast(headRay, 1.2f, HeadMask);
+		bool blockedRight = Physics.Raycast(headRay, 1.2f, HeadMask);
 		headRay.direction = FollowObj.TransformDirection(-Vector3.right);
-		bool flag2 = Physics.Raycast(headRay, 1.2f, HeadMask);
-		headBlocked = (flag ? 1 : 0) + (flag2 ? 1 : 0);
+		bool blockedLeft = Physics.Raycast(headRay, 1.2f, HeadMask);
+		headBlocked = (blockedRight ? 1 : 0) + (blockedLeft ? 1 : 0);
 		// Lean is cancelled (headBlocked 0) when rolling and a wall is within 1.2 to either side;
 		// otherwise it is 1.
 		headBlocked = 1 - Mathf.Clamp(headBlocked * Mathf.Abs((int)RollDir), 0, 1);
-		Vector3 vector = FollowObj.TransformDirection(new Vector3(-RollDir * pushAmt * (float)headBlocked, 0.3f * (float)headBlocked, 0f));
-		RollOffset = Vector3.Lerp(RollOffset, vector, Time.deltaTime * RollSpeed);
-		Vector3 vector2 = new Vector3(0f, 0f, RollDir * TiltAmt * (float)headBlocked);
-		_Roll = Vector3.Lerp(_Roll, vector2, Time.deltaTime * RollSpeed);
+		Vector3 offsetGoal = FollowObj.TransformDirection(new Vector3(-RollDir * pushAmt * headBlocked, 0.3f * headBlocked, 0f));
+		RollOffset = Vector3.Lerp(RollOffset, offsetGoal, Time.deltaTime * RollSpeed);
+		Vector3 rollGoal = new Vector3(0f, 0f, RollDir * TiltAmt * headBlocked);
+		_Roll = Vector3.Lerp(_Roll, rollGoal, Time.deltaTime * RollSpeed);
 	}
 
 	public void Roll(float dir)
