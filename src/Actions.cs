@@ -138,21 +138,21 @@ public class Actions : MonoBehaviour
 
         // currentMove is cleared before the force is applied so LateUpdate stops positioning it
         // this frame.
-        Rigidbody temp = currentMove;
+        Rigidbody thrown = currentMove;
         currentMove = null;
 
-        temp.isKinematic = false;
+        thrown.isKinematic = false;
 
         float relativeWeightDivider = 2;
         // Force grows with the square of power: mass 4, power 0.5 gives 55 * 2 * 0.25 = 27.5.
-        float Force = 55 * (temp.mass / relativeWeightDivider) * currentThrowPower * currentThrowPower;
+        float Force = 55 * (thrown.mass / relativeWeightDivider) * currentThrowPower * currentThrowPower;
 
-        temp.AddForce(cameraDirection.forward * Force, ForceMode.Impulse);
+        thrown.AddForce(cameraDirection.forward * Force, ForceMode.Impulse);
         ThrowTimer = 0;
         Throwing = false;
         currentThrowPower = 0;
         // Restores the layer saved in PickUpObject.
-        temp.gameObject.layer = priorLayer;
+        thrown.gameObject.layer = priorLayer;
     }
 
     /// <summary>

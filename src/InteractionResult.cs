@@ -134,15 +134,15 @@ public class InteractionResult : MonoBehaviour
         // InvokeAction stays null and the call does nothing.
         if (InvokeTarget != null && InvokeTypeName != "" && InvokeMethodName != "")
         {
-            var componentExists = InvokeTarget.GetComponent(InvokeTypeName);
-            if(componentExists != null)
+            var component = InvokeTarget.GetComponent(InvokeTypeName);
+            if(component != null)
             {
                 // Only a public instance method is found; CreateDelegate to Action also requires
                 // no parameters and a void return, and gives null for any other.
-                var methodInfo = componentExists.GetType().GetMethod(InvokeMethodName, BindingFlags.Instance | BindingFlags.Public);
+                var methodInfo = component.GetType().GetMethod(InvokeMethodName, BindingFlags.Instance | BindingFlags.Public);
                 if (methodInfo != null)
                 {
-                    InvokeAction = (Action)Delegate.CreateDelegate(typeof(Action), componentExists, methodInfo, false);
+                    InvokeAction = (Action)Delegate.CreateDelegate(typeof(Action), component, methodInfo, false);
                     if (InvokeAction == null)
                     {
                         Debug.LogFormat("Could not convert the method '{0}' in the class '{1} into an Action", InvokeMethodName, InvokeTypeName);
