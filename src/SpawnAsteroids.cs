@@ -12,9 +12,7 @@ public class SpawnAsteroids : MonoBehaviour
 
 	private void Awake()
 	{
-		int i = 0;
-
-		for (i = 0; i < asteroidCount; i++)
+		for (int i = 0; i < asteroidCount; i++)
 		{
 			float distance = Random.Range(minDist, maxDist);
 			Vector3 pos = new Vector3(Random.Range(-minDist, maxDist), Random.Range(-100, 200), Random.Range(minDist, maxDist));
